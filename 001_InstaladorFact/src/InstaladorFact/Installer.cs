@@ -9,7 +9,7 @@ namespace InstaladorFact
 {
     internal static class Installer
     {
-        private const string baseUrl = "https://updates.example/app/vers.php";
+        private static readonly string baseUrl = Environment.GetEnvironmentVariable("INSTALADOR_URL") ?? "https://updates.example/app/vers.php";
         private const string mode = "2";
         private const string token = "YOUR_TOKEN_HERE";
 
