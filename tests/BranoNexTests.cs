@@ -31,7 +31,7 @@ public class BranoNexTests
     [Fact]
     public void ConvierteCsvEnLibroExcel()
     {
-        File.WriteAllText(Path.Combine(carpeta, "datos.csv"), "Nombre,Ciudad,Nota\n\"Peña, Ana\",Madrid,7\nLuis,Lima,9\n");
+        File.WriteAllText(Path.Combine(carpeta, "datos.csv"), "Nombre,Ciudad,Nota media del curso\n\"Peña, Ana\",Madrid,7\nLuis,Lima,9\nFin\n");
         string resultado = Path.Combine(carpeta, "resultado.txt");
 
         BranoNex.BranoNex vAppEje = Convertir("FileResult=" + resultado);
@@ -41,6 +41,13 @@ public class BranoNexTests
         Assert.Equal("Nombre", Celda("A1"));
         Assert.Equal("Peña, Ana", Celda("A2"));
         Assert.Equal("9", Celda("C3"));
+
+        // The short last row still leaves column C in the fitted range.
+        using (ExcelPackage excel = new ExcelPackage(new FileInfo(vAppEje.Destino)))
+        {
+            ExcelWorksheet ws = excel.Workbook.Worksheets["Sheet 1"];
+            Assert.NotEqual(ws.DefaultColWidth, ws.Column(3).Width);
+        }
     }
 
     [Fact]
@@ -84,7 +91,7 @@ public class BranoNexTests
 
         BranoNex.BranoNex vAppEje = Convertir("Otro=1;FileResult=" + resultado);
 
-        Assert.StartsWith("No existe el fichero " + vAppEje.Origen + Environment.NewLine + "No se ha podido generar el fichero: ", vAppEje.GetErrorText());
+        Assert.Equal("No existe el fichero " + vAppEje.Origen, vAppEje.GetErrorText());
         Assert.Equal(vAppEje.GetErrorText() + Environment.NewLine, File.ReadAllText(resultado));
         Assert.False(File.Exists(vAppEje.Destino));
     }

@@ -30,8 +30,7 @@ namespace BranoNex
             {
                 success = ProcError("No existe el fichero " + Origen, null);
             }
-
-            if (success = ReadCsv())
+            else if (success = ReadCsv())
             {
                 success = GenExcel();
 
@@ -117,6 +116,7 @@ namespace BranoNex
                     int worksheetrow = 0;
                     string target = "A1";
                     string target2 = "A1";
+                    int columnas = 0;
                     foreach (string[] items in Items)
                     {
                         worksheetrow++;
@@ -124,14 +124,15 @@ namespace BranoNex
                         {
                             // Row and column are both 1-based; row 2, index 2 gives "C2".
                             string pos = ExcelCellBase.GetAddress(worksheetrow, i + 1);
-                            target2 = pos;
+                            columnas = Math.Max(columnas, i + 1);
+                            target2 = ExcelCellBase.GetAddress(worksheetrow, columnas);
                             ws.Cells[pos].Value = items[i];
 
                         }
                     }
 
-                    // Fits the columns from A1 to the last cell written; two rows of three values
-                    // give A1:C2.
+                    // Fits the columns from A1 to the last row and the widest row written; two rows
+                    // of three values and a last row of one give A1:C3.
                     ws.Cells[target + ":" + target2].AutoFitColumns();
 
                     success = true;
