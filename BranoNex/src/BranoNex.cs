@@ -70,11 +70,7 @@ namespace BranoNex
                     {
                         try
                         {
-                            int columns = r.Count;
-
-                            string[] header = r.ToArray();
-
-                            Items.Add(header);
+                            Items.Add(r.ToArray());
                         }
                         catch (Exception ex)
                         {
