@@ -58,8 +58,8 @@ namespace InstaladorFact
                         rutaDestino = Path.Combine(downloadsPath, fileName);
 
                         // Guardar archivo
-                        byte[] content2 = await response.Content.ReadAsByteArrayAsync();
-                        File.WriteAllBytes(rutaDestino, content2);
+                        byte[] fileContent = await response.Content.ReadAsByteArrayAsync();
+                        File.WriteAllBytes(rutaDestino, fileContent);
 
                         Logger.Log("Descarga completada: " + rutaDestino);
 
