@@ -23,11 +23,11 @@ namespace ModExcel
             vAppEje.Destino = vDestino;
             vAppEje.Params = vParams;
 
-            bool vMejora = vAppEje.Convert();
+            bool vExito = vAppEje.Convert();
             Console.WriteLine(vAppEje.GetErrorText());
             // Pauses only when conversion failed and no result file exists, so the error text
             // stays visible; a failure that still produced a file closes without waiting.
-            if (!vMejora && vAppEje.FileResult == null)
+            if (!vExito && vAppEje.FileResult == null)
             {
                 Console.ReadKey();
             }
